@@ -335,10 +335,10 @@ public class _generate_stage : MonoBehaviour
 
         for (int e = 0; e < _quant; e++)
         {
-            // Random.Range with ints excludes the upper bound, so the last pooled platform is
-            // never picked here; the pool must hold at least one more platform than a line takes
-            // (15), or the index goes out of range.
-            int _random = Random.Range(0, _platform_available.Count - 1);
+            // Random.Range with ints excludes the upper bound, so any available platform can be
+            // picked; the pool must hold at least the platforms a line takes (15), or the index
+            // goes out of range.
+            int _random = Random.Range(0, _platform_available.Count);
             Transform _t = _platform_available[_random].transform;
             // Removing the chosen platform from the available list is what keeps one pooled object
             // from sitting in two lines at once.
@@ -373,8 +373,8 @@ public class _generate_stage : MonoBehaviour
                     _p._platform = new List<GameObject>();
                     _p._prefab = _levels[i]._platforms_style[e]._prefab;
                     // Each distinct platform prefab is pooled 50 times and shared by every level
-                    // that uses it; the pool size must stay above the platforms taken by all
-                    // visible lines plus one.
+                    // that uses it; the pool size must cover the platforms taken by all visible
+                    // lines.
                     for (int c = 0; c < 50; c++)
                     {
                         GameObject _pro = Instantiate(_levels[i]._platforms_style[e]._prefab) as GameObject;
