@@ -568,8 +568,8 @@ public void _retry_full_game()
         _score_player = 0;
         // Setting -1 makes _load_level step to zone 0.
         _play_level = -1;
-        _load_level(false);
         _using_slow_time = false;
+        _load_level(false);
 
         GetComponent<_items>()._check_attempts();
 
@@ -598,13 +598,13 @@ public void _retry_full_game()
         switch (_t)
         {
             case _hidden_line.Back:
-                StartCoroutine(_back_animation(_s));
+                StartCoroutine("_back_animation", _s);
                 break;
             case _hidden_line.Down:
-                StartCoroutine(_down_animation(_s));
+                StartCoroutine("_down_animation", _s);
                 break;
             case _hidden_line.Up:
-                StartCoroutine(_up_animation(_s));
+                StartCoroutine("_up_animation", _s);
                 break;
             case _hidden_line.Random:
                 // Random.Range(0, 3) gives 0, 1 or 2, one for each effect.
@@ -929,9 +929,8 @@ public void _retry_full_game()
     {
         if (_gover)
         {
-            // Integer division happens before rounding, so coins are score / 30 rounded down, for
-            // example 89 points give 2 coins.
-            int money = Mathf.RoundToInt(_score_player / 30);
+            // Coins are score / 30 rounded, for example 89 points give 3 coins.
+            int money = Mathf.RoundToInt(_score_player / 30f);
             GetComponent<_UI_Control>()._new_money.text = money.ToString();
             _player_money = _player_money + money;
         }
@@ -958,7 +957,7 @@ public void _retry_full_game()
 
     private void _add_attempt()
     {
-        GetComponent<_UI_Control>()._new_attempt.SetBool("end", false);
+        GetComponent<_UI_Control>()._new_attempt.SetBool("_end", false);
         GetComponent<_UI_Control>()._new_attempt.gameObject.SetActive(true);
         GetComponent<_UI_Control>()._new_attempt.Play("_attempt_start", -1, 0f);
         StartCoroutine("_waiting_time");

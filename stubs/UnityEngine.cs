@@ -276,9 +276,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float pitch = 1f;
-        public AudioClip _played; // the clip last played
+        public List<AudioClip> _played = new List<AudioClip>(); // the clips played
 
-        public void PlayOneShot(AudioClip _clip) => _played = _clip;
+        public void PlayOneShot(AudioClip _clip) => _played.Add(_clip);
     }
 
     public static class Resources

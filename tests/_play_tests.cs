@@ -71,6 +71,7 @@ public class _play_tests
         Assert.False(_Player.instance.gameObject.activeSelf);
         GameObject _particles = GameObject.Find("_Part_Change_Z(Clone)");
         Assert.Equal(_zone._color_zone, _particles.GetComponent<ParticleSystem>().startColor);
+        Assert.Contains(_audio_control.instance._zone_clip, _audio_control.instance.GetComponent<AudioSource>()._played);
         Assert.Equal(_g._levels[0]._color_zone, RenderSettings.ambientLight);
         _engine._seconds(1.5f);
         Assert.Equal(_zone._color_zone, RenderSettings.ambientLight);
