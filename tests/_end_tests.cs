@@ -76,7 +76,7 @@ public class _end_tests
         Assert.Equal(1f, _audio_control.instance.GetComponent<AudioSource>().pitch);
         Assert.All(_g._scroll_platforms, _s => Assert.InRange(_speed(_s), _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum));
         _engine._seconds(1.1f);
-        Assert.Equal(0.3f, _g._scroll_platforms[0]._line_obj.position.z, 3);
+        Assert.Equal(0.3f, _g._scroll_platforms[0]._line_obj.position.z, 0.001f);
         Assert.StartsWith("sections=0 score=10 ", _run("_add_score"));
     }
 
@@ -100,7 +100,7 @@ public class _end_tests
         float[] _before = _g._scroll_platforms.Select(_s => _s._speed).ToArray();
         _run("_slowdown");
         Assert.Equal(_before.Select(_s => _s / 2), _g._scroll_platforms.Select(_s => _s._speed));
-        Assert.Equal(0.5f, _audio_control.instance.GetComponent<AudioSource>().pitch, 3);
+        Assert.Equal(0.5f, _audio_control.instance.GetComponent<AudioSource>().pitch, 0.001f);
         Assert.True(_scene._ui._slow_screen.activeSelf);
         _run("_hidden 0", "wait 1.1");
         Assert.InRange(_speed(_g._scroll_platforms[0]) * 2, _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum);
@@ -129,7 +129,7 @@ public class _end_tests
             for (int e = 1; e < 15; e++)
             {
                 float _width = (_s._objs[e].GetComponent<Renderer>().bounds.size.x + _s._objs[e - 1].GetComponent<Renderer>().bounds.size.x) / 2;
-                Assert.Equal(_width, _s._objs[e].position.x - _s._objs[e - 1].position.x, 3);
+                Assert.Equal(_width, _s._objs[e].position.x - _s._objs[e - 1].position.x, 0.001f);
             }
         }
 

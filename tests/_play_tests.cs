@@ -17,7 +17,7 @@ public class _play_tests
             _scroll _s = _g._scroll_platforms[i];
             float _speed = i % 2 == 0 ? _s._speed : -_s._speed / 2;
             Assert.InRange(_speed, _zone._speed_minimum, _zone._speed_maximum);
-            Assert.Equal(-100 * _s._speed, _s._line_obj.position.x, 3);
+            Assert.Equal(-100 * _s._speed, _s._line_obj.position.x, 0.001f);
             Assert.InRange(_s._speed > 0 ? -_s._objs[0].position.x : _s._objs[14].position.x, 0, 2);
             for (int e = 1; e < 15; e++)
             {
@@ -47,9 +47,9 @@ public class _play_tests
         _scene._load();
         _example._run("_add_score");
         Assert.Equal("30", _example._run("_add_score").Split(' ')[1].Substring(6));
-        Assert.Equal(1, _scene._ui._combo.fillAmount, 1);
+        Assert.Equal(1, _scene._ui._combo.fillAmount, 0.05f);
         _engine._seconds(2.1f);
-        Assert.Equal(0, _scene._ui._combo.fillAmount, 2);
+        Assert.Equal(0, _scene._ui._combo.fillAmount, 0.01f);
         _example._run("_add_score");
         Assert.Equal("40", _scene._ui._score[1].text);
         _generate_stage.instance._hidden_combo = true;
@@ -109,7 +109,7 @@ public class _play_tests
         _engine._seconds(0.5f);
         Assert.InRange(_s._line_obj.position.z, -1f, -0.5f);
         _engine._seconds(0.6f);
-        Assert.Equal(2.7f, _s._line_obj.position.z, 3);
+        Assert.Equal(2.7f, _s._line_obj.position.z, 0.001f);
         Assert.NotEqual(0, _s._speed);
         Assert.All(_s._objs, _t => Assert.True(_t.gameObject.activeSelf));
 
@@ -136,12 +136,12 @@ public class _play_tests
         _engine._seconds(0.24f);
         Assert.InRange(_t.position.y, -0.05f, -0.04f);
         _engine._seconds(0.3f);
-        Assert.Equal(0, _t.position.y, 2);
-        Assert.Equal(_x, _t.localPosition.x, 4);
+        Assert.Equal(0, _t.position.y, 0.005f);
+        Assert.Equal(_x, _t.localPosition.x, 0.0001f);
         _g._levels[0]._on_touch_bouncing_platform = false;
         _g._bouncing_platform(_t);
         _engine._seconds(0.2f);
-        Assert.Equal(0, _t.position.y, 2);
+        Assert.Equal(0, _t.position.y, 0.005f);
     }
 
     [Fact]
