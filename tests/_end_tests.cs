@@ -18,8 +18,6 @@ public class _end_tests
         return _screen;
     }
 
-    private static float _speed(_scroll _s) => _s._speed > 0 ? _s._speed : -_s._speed / 2;
-
     [Fact]
     public void _game_over_saves_only_a_beaten_best_score_and_adds_rounded_coins()
     {
@@ -74,7 +72,7 @@ public class _end_tests
         Assert.Equal("sections=0 score=0 best=100 money=3 coins=3 ambient=0.1,0.8,1 banner=off", _run("_retry_full_game"));
         Assert.False(_scene._ui._sections[2].activeSelf);
         Assert.Equal(1f, _audio_control.instance.GetComponent<AudioSource>().pitch);
-        Assert.All(_g._scroll_platforms, _s => Assert.InRange(_speed(_s), _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum));
+        Assert.All(_g._scroll_platforms, _s => Assert.InRange(_scene._rolled_speed(_s), _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum));
         _engine._seconds(1.1f);
         Assert.Equal(0.3f, _g._scroll_platforms[0]._line_obj.position.z, 0.001f);
         Assert.StartsWith("sections=0 score=10 ", _run("_add_score"));
@@ -103,7 +101,7 @@ public class _end_tests
         Assert.Equal(0.5f, _audio_control.instance.GetComponent<AudioSource>().pitch, 0.001f);
         Assert.True(_scene._ui._slow_screen.activeSelf);
         _run("_hidden 0", "wait 1.1");
-        Assert.InRange(_speed(_g._scroll_platforms[0]) * 2, _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum);
+        Assert.InRange(_scene._rolled_speed(_g._scroll_platforms[0]) * 2, _g._levels[0]._speed_minimum, _g._levels[0]._speed_maximum);
         _run("wait 29");
         Assert.Equal(_before.Skip(1), _g._scroll_platforms.Skip(1).Select(_s => _s._speed));
         Assert.Equal(1f, _audio_control.instance.GetComponent<AudioSource>().pitch);
@@ -128,8 +126,7 @@ public class _end_tests
         {
             for (int e = 1; e < 15; e++)
             {
-                float _width = (_s._objs[e].GetComponent<Renderer>().bounds.size.x + _s._objs[e - 1].GetComponent<Renderer>().bounds.size.x) / 2;
-                Assert.Equal(_width, _s._objs[e].position.x - _s._objs[e - 1].position.x, 0.001f);
+                Assert.Equal(_scene._half(_s._objs[e]) + _scene._half(_s._objs[e - 1]), _s._objs[e].position.x - _s._objs[e - 1].position.x, 0.001f);
             }
         }
 

@@ -4,8 +4,6 @@ using Xunit;
 
 public class _play_tests
 {
-    private static float _half(Transform _t) => _t.GetComponent<Renderer>().bounds.size.x / 2;
-
     [Fact]
     public void _lines_scroll_zigzag_and_recycle_platforms_spaced_by_the_zone()
     {
@@ -21,7 +19,7 @@ public class _play_tests
             Assert.InRange(_s._speed > 0 ? -_s._objs[0].position.x : _s._objs[14].position.x, 0, 2);
             for (int e = 1; e < 15; e++)
             {
-                float _gap = _s._objs[e].position.x - _s._objs[e - 1].position.x - _half(_s._objs[e]) - _half(_s._objs[e - 1]);
+                float _gap = _s._objs[e].position.x - _s._objs[e - 1].position.x - _scene._half(_s._objs[e]) - _scene._half(_s._objs[e - 1]);
                 Assert.InRange(_gap, _zone._distance_minimum - 0.001f, _zone._distance_maximum + 0.001f);
             }
         }
@@ -80,7 +78,7 @@ public class _play_tests
         foreach (_scroll _s in _g._scroll_platforms)
         {
             Assert.Contains(_s._objs[0].GetComponent<Renderer>().material, _zone._platforms_style.SelectMany(_p => _p._materials));
-            Assert.InRange(_s._speed > 0 ? _s._speed : -_s._speed / 2, _zone._speed_minimum, _zone._speed_maximum);
+            Assert.InRange(_scene._rolled_speed(_s), _zone._speed_minimum, _zone._speed_maximum);
         }
         Assert.True(_g._stopall && _Player.instance.gameObject.activeSelf);
         _engine._seconds(1f);

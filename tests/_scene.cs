@@ -18,4 +18,9 @@ public static class _scene
     }
 
     public static _UI_Control _ui => _generate_stage.instance.GetComponent<_UI_Control>();
+
+    public static float _half(Transform _t) => _t.GetComponent<Renderer>().bounds.size.x / 2;
+
+    // The speed rolled from the zone's range: zigzag lines going the other way run at -2x.
+    public static float _rolled_speed(_scroll _s) => _s._speed > 0 ? _s._speed : -_s._speed / 2;
 }
