@@ -966,6 +966,9 @@ public void _retry_full_game()
     public void _stop_countown_attempt()
     {
         StopCoroutine("_waiting_time");
+        StopCoroutine("_back_animation");
+        StopCoroutine("_down_animation");
+        StopCoroutine("_up_animation");
         GetComponent<_UI_Control>()._new_attempt.SetBool("_end", true);
 
         _audio_control.instance._new_attempt();

@@ -51,7 +51,7 @@ public class _end_tests
     public void _a_new_attempt_rebuilds_the_zone_keeps_the_score_and_prompts_again_next_time()
     {
         _generate_stage _g = _scene._load(("_attemp", 1));
-        _run("_start_Btn", "_play_game 0", "_add_score", "_gameover", "wait 1");
+        _run("_start_Btn", "_play_game 0", "_add_score", "_hidden 0", "_gameover", "wait 0.5");
         Assert.StartsWith("sections=0 score=10 ", _run("_stop_countown_attempt"));
         Assert.True(_scene._ui._new_attempt.GetBool("_end"));
         Assert.Contains(_audio_control.instance._attempt_clip, _audio_control.instance.GetComponent<AudioSource>()._played);
@@ -59,6 +59,7 @@ public class _end_tests
         Assert.Equal(0.5f, _Player.instance.transform.position.y);
         Assert.All(_g._scroll_platforms, _s => Assert.Equal(0, _s._line_obj.position.x));
         Assert.StartsWith("sections=0 ", _run("wait 5"));
+        Assert.Equal(0.3f, _g._scroll_platforms[0]._line_obj.position.z, 0.001f);
         _run("_gameover");
         Assert.False(_scene._ui._new_attempt.GetBool("_end"));
     }
@@ -66,6 +67,7 @@ public class _end_tests
     [Fact]
     public void _retry_starts_zone_0_afresh_even_during_a_slowdown_and_a_hidden_line()
     {
+        UnityEngine.Random.InitState(1);
         _generate_stage _g = _scene._load();
         _run("_start_Btn", "_play_game 0", "_add_score", "_add_score", "_add_score", "_add_score", "wait 3");
         _run("_add_item_combo 5", "_slowdown", "_hidden 0", "_gameover");
