@@ -180,7 +180,7 @@ public class _generate_stage : MonoBehaviour
     private void _create_particles_zone(Vector3 _po, Color _newcolor)
     {
         _audio_control.instance._change_zone();
-        GameObject _gop = Instantiate(Resources.Load("_Part_Change_Z", typeof(GameObject)) as GameObject) as GameObject;
+        GameObject _gop = Instantiate(Resources.Load("_Part_Change_Z", typeof(GameObject)) as GameObject);
         _gop.transform.position = _po;
         _gop.transform.eulerAngles = new Vector3(-90, 0, 0);
         _gop.GetComponent<_particlecolor>()._update_color(_newcolor);
@@ -377,7 +377,7 @@ public class _generate_stage : MonoBehaviour
                     // lines.
                     for (int c = 0; c < 50; c++)
                     {
-                        GameObject _pro = Instantiate(_levels[i]._platforms_style[e]._prefab) as GameObject;
+                        GameObject _pro = Instantiate(_levels[i]._platforms_style[e]._prefab);
                         _pro.transform.parent = _g.transform;
                         _pro.transform.position = new Vector3(0, 0, 0);
                         _pro.name = _pro.name.Replace("(Clone)", string.Empty);

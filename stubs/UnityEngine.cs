@@ -20,13 +20,13 @@ namespace UnityEngine
 
         public static implicit operator bool(Object _o) => !ReferenceEquals(_o, null) && !_o._destroyed;
 
-        public static Object Instantiate(Object _original)
+        public static T Instantiate<T>(T _original) where T : Object
         {
-            GameObject _from = (GameObject)_original, _g = new GameObject(_from.name + "(Clone)");
+            GameObject _from = _original as GameObject, _g = new GameObject(_from.name + "(Clone)");
             _g.activeSelf = _from.activeSelf;
             _g._components = _from._components.Select(_c => _c._copy(_g)).ToList();
             _g.transform = (Transform)_g._components[0];
-            return _g;
+            return _g as T;
         }
 
         public static void Destroy(Object _obj, float _t = 0f)
