@@ -488,7 +488,7 @@ public class _generate_stage : MonoBehaviour
                 Transform _last_go = _scroll_platforms[i]._objs[0];
                 Vector3 _last_pos = _last_go.position;
 
-                for (int e = 0; e < _objects_in_line - 1; e++)
+                for (int e = 0; e < _len; e++)
                 {
                     _scroll_platforms[i]._objs[e] = _scroll_platforms[i]._objs[e + 1];
                 }
@@ -1142,7 +1142,7 @@ public void _retry_full_game()
         float _s = 1,
         _e = 0;
 
-        float elapsedTime = 0, _time_anim = 2f;
+        float elapsedTime = 0, _time_anim = _combo_time;
         if (_using_slow_time)
         {
             // The combo bar drains over 4 seconds instead of 2 while slowdown is active.
