@@ -279,7 +279,7 @@ public class _generate_stage : MonoBehaviour
     {
         for (int i = 0; i < _lines_in_screen; i++)
         {
-            _lines[i].transform.position = new Vector3(0, 0, 0);
+            _lines[i].position = new Vector3(0, 0, 0);
             Transform[] _t = new Transform[_objects_in_line];
             _scroll _s = new _scroll(_lines[i], 0.0f, _t);
             _scroll_platforms.Add(_s);
@@ -297,7 +297,6 @@ public class _generate_stage : MonoBehaviour
     // CRIAR LINHAS
     private void _generate_lines(int i)
     {
-        int _quant = _objects_in_line;
         float _x = _Player_P.x + 5;
         // Each new line is placed 0.3 further along z than the last one; _last_z must be set back
         // to 0 before a full regeneration, or the lines drift away from the player.
@@ -306,7 +305,7 @@ public class _generate_stage : MonoBehaviour
         // Speed is zeroed while the line is being filled so FixedUpdate does not move or recycle a
         // half-built line; the real speed is set only at the end.
         _scroll_platforms[i]._speed = 0;
-        _lines[i].transform.position = new Vector3(0, 0, _z);
+        _lines[i].position = new Vector3(0, 0, _z);
         float _speed = _speed_line();
 
         if (_using_slow_time)
@@ -333,7 +332,7 @@ public class _generate_stage : MonoBehaviour
             }
         }
 
-        for (int e = 0; e < _quant; e++)
+        for (int e = 0; e < _objects_in_line; e++)
         {
             // Random.Range with ints excludes the upper bound, so any available platform can be
             // picked; the pool must hold at least the platforms a line takes (15), or the index
@@ -755,8 +754,8 @@ public void _retry_full_game()
         {
             // x follows the platform every frame so a bounce on a moving line only changes y and
             // does not pull the platform back along x.
-            _e.x = _t.transform.position.x;
-            _p.x = _t.transform.position.x;
+            _e.x = _t.position.x;
+            _p.x = _t.position.x;
             _t.position = Vector3.Lerp(_p, _e, (elapsedTime / _time_anim));
             elapsedTime += Time.deltaTime;
             yield return new WaitForEndOfFrame();
@@ -764,8 +763,8 @@ public void _retry_full_game()
         elapsedTime = 0;
         while (elapsedTime < _time_anim)
         {
-            _e.x = _t.transform.position.x;
-            _p.x = _t.transform.position.x;
+            _e.x = _t.position.x;
+            _p.x = _t.position.x;
             _t.position = Vector3.Lerp(_e, _p, (elapsedTime / _time_anim));
             elapsedTime += Time.deltaTime;
             yield return new WaitForEndOfFrame();
