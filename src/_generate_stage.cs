@@ -535,8 +535,8 @@ public class _generate_stage : MonoBehaviour
 
     }
 
-//* NOVO JOGO.
-public void _retry_full_game()
+    //* NOVO JOGO.
+    public void _retry_full_game()
     {
         AdsManager.Instance.HideBanner();
         // PLAYER
