@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T _original) where T : Object
         {
-            GameObject _from = _original as GameObject, _g = new GameObject(_from.name + "(Clone)");
+            GameObject _from = (GameObject)(Object)_original, _g = new GameObject(_from.name + "(Clone)");
             _g.activeSelf = _from.activeSelf;
             _g._components = _from._components.Select(_c => _c._copy(_g)).ToList();
             _g.transform = (Transform)_g._components[0];
